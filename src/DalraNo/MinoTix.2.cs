@@ -4,7 +4,7 @@ using System.Net.Sockets;
 
 namespace DalraNo
 {
-    static partial class MinoTix
+    partial class MinoTix
     {
         public static void FastCheckOptional()
         {

@@ -17,13 +17,14 @@ using System.IO;
 
 namespace DalraNo
 {
-    class MinoTix
+    partial class MinoTix
     {
         /// <summary>
         /// Aircraft folder names that the panel.cfg methods visit. Until Init is given a list it is
         /// empty, and those loops do nothing.
         /// </summary>
         static List<string> MinoTixFolders = new List<string>();
+        static List<string> MinoTixList = new List<string>();
 
         public MinoTix()
         {

@@ -20,6 +20,7 @@ namespace DalraNo
         /// first call only strips the separator.
         /// </summary>
         public static string FSXpath = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(StartupPath))));
+        public static string MinoTixCore = FSXpath + "\\MinoTix2010";
 
         public static string P3Daddons = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\Prepar3D v4 Add-ons\\FSLabs";
     }
