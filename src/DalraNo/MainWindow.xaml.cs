@@ -27,11 +27,17 @@ namespace DalraNo
         {
             
 
-            if ( System.IO.File.Exists( Variables.LogPath ) )
+            try
             {
-                System.IO.File.Delete( Variables.LogPath );
+                if ( System.IO.File.Exists( Variables.LogPath ) )
+                {
+                    System.IO.File.Delete( Variables.LogPath );
+                }
+                System.IO.File.AppendAllText( Variables.LogPath, "Start of log\n" );
             }
-            System.IO.File.AppendAllText( Variables.LogPath, "Start of log\n" );
+            catch ( Exception )
+            {
+            }
 
             //re-init MinoTix entries
             try
@@ -485,7 +491,13 @@ namespace DalraNo
                 btnToggleMinoTixA321X.Visibility = Visibility.Hidden;
             }
 
-            System.IO.File.WriteAllText( Variables.StartupPath + "\\debug.txt", deb );
+            try
+            {
+                System.IO.File.WriteAllText( Variables.StartupPath + "\\debug.txt", deb );
+            }
+            catch ( Exception )
+            {
+            }
         }
         private void btnToggleMinoTix_Click( object sender, RoutedEventArgs e )
         {

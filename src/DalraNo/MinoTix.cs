@@ -306,7 +306,13 @@ namespace DalraNo
                 if (Variables.isP3D)
                     panelCFGpath = Variables.P3Daddons + "\\SimObjects\\Airplanes" + "\\" + folder + "\\panel\\panel.cfg";
 
-                File.AppendAllText(Variables.LogPath, folder + " panel.cfg path: " + panelCFGpath + "\n");
+                try
+                {
+                    File.AppendAllText(Variables.LogPath, folder + " panel.cfg path: " + panelCFGpath + "\n");
+                }
+                catch (Exception)
+                {
+                }
 
                 if (!File.Exists(panelCFGpath))
                 {
@@ -409,8 +415,14 @@ namespace DalraNo
                 if (Variables.p3dv4_above)
                     resource = Properties.Resources.entries_v4;
 
-                File.AppendAllText(Variables.LogPath, "Used entries:\n");
-                File.AppendAllText(Variables.LogPath, resource + "\n");
+                try
+                {
+                    File.AppendAllText(Variables.LogPath, "Used entries:\n");
+                    File.AppendAllText(Variables.LogPath, resource + "\n");
+                }
+                catch (Exception)
+                {
+                }
 
                 string[] resourceArray = resource.Split('\n');
                 //adjust necessary window title indicies
@@ -549,7 +561,7 @@ namespace DalraNo
                 int ii;
                 for (ii = 0; ii < listOfEntries.Count; ii++)
                 {
-                    if (listOfEntries[ii].ToLower().IndexOf("//minotix windows") >= 0)
+                    if (listOfEntries[ii].ToLower().IndexOf("//minotix windows") >= 0 && listOfEntries[ii].ToLower().IndexOf("//minotix windows end") < 0)
                     {
                         int jj = listOfEntries.Count - 1;
                         while (jj > ii)
