@@ -249,14 +249,14 @@ namespace DalraNo
         private void textBox_LostFocus( object sender, RoutedEventArgs e )
         {
             TextBox txtBox = sender as TextBox;
-            BrushConverter bcA = new BrushConverter();
-            Brush builtB;
-            builtB = (Brush)bcA.ConvertFrom( "#7FFFFFFF" );
-            builtB.Freeze();
-            txtBox.Background = builtB;
-            builtB = (Brush)bcA.ConvertFrom( "#FF000000" );
-            builtB.Freeze();
-            txtBox.Foreground = builtB;
+            BrushConverter brushConverter = new BrushConverter();
+            Brush brush;
+            brush = (Brush)brushConverter.ConvertFrom( "#7FFFFFFF" );
+            brush.Freeze();
+            txtBox.Background = brush;
+            brush = (Brush)brushConverter.ConvertFrom( "#FF000000" );
+            brush.Freeze();
+            txtBox.Foreground = brush;
         }
         #endregion
         //
@@ -338,7 +338,7 @@ namespace DalraNo
         private void RefreshToggle()
         {
             List<string> MinoTixFSLabs = new List<string>();
-            List<string> MinoTixFSLabsIAE = new List<string>();
+            List<string> candidateFolders = new List<string>();
 
             int cnt = 0;
             string deb = "";
@@ -346,10 +346,10 @@ namespace DalraNo
             MinoTixFSLabs.Add( "FSLabs A319 CFM" );
             MinoTixFSLabs.Add( "FSLabs A319 IAE" );
 
-            foreach ( string tmp in MinoTixFSLabs )
+            foreach ( string folder in MinoTixFSLabs )
             {
-                string path = Variables.FSXpath + "\\SimObjects\\Airplanes\\" + tmp + "\\panel\\panel.cfg";
-                if ( Variables.isP3D ) path = Variables.P3Daddons + "\\SimObjects\\Airplanes\\" + tmp + "\\panel\\panel.cfg";
+                string path = Variables.FSXpath + "\\SimObjects\\Airplanes\\" + folder + "\\panel\\panel.cfg";
+                if ( Variables.isP3D ) path = Variables.P3Daddons + "\\SimObjects\\Airplanes\\" + folder + "\\panel\\panel.cfg";
                 deb += path + "\n";
                 if ( File.Exists( path ) )
                 {
@@ -389,22 +389,22 @@ namespace DalraNo
             }
 
             MinoTixFSLabs = new List<string>();
-            MinoTixFSLabsIAE = new List<string>();
+            candidateFolders = new List<string>();
 
-            MinoTixFSLabsIAE.Add( "FSLabs A320 CFM" );
-            MinoTixFSLabsIAE.Add( "FSLabs A320 IAE" );
-            MinoTixFSLabsIAE.Add( "FSLabs A320-SL CFM" );
-            MinoTixFSLabsIAE.Add( "FSLabs A320-SL IAE" );
+            candidateFolders.Add( "FSLabs A320 CFM" );
+            candidateFolders.Add( "FSLabs A320 IAE" );
+            candidateFolders.Add( "FSLabs A320-SL CFM" );
+            candidateFolders.Add( "FSLabs A320-SL IAE" );
 
             cnt = 0;
-            foreach ( string tmp in MinoTixFSLabsIAE )
+            foreach ( string folder in candidateFolders )
             {
-                string path = Variables.FSXpath + "\\SimObjects\\Airplanes\\" + tmp + "\\panel\\panel.cfg";
-                if ( Variables.isP3D ) path = Variables.P3Daddons + "\\SimObjects\\Airplanes\\" + tmp + "\\panel\\panel.cfg";
+                string path = Variables.FSXpath + "\\SimObjects\\Airplanes\\" + folder + "\\panel\\panel.cfg";
+                if ( Variables.isP3D ) path = Variables.P3Daddons + "\\SimObjects\\Airplanes\\" + folder + "\\panel\\panel.cfg";
                 deb += path + "\n";
                 if ( File.Exists( path ) )
                 {
-                    MinoTixFSLabs.Add( tmp );
+                    MinoTixFSLabs.Add( folder );
                     cnt++;
                 }
             }
@@ -441,22 +441,22 @@ namespace DalraNo
             }
 
             MinoTixFSLabs = new List<string>();
-            MinoTixFSLabsIAE = new List<string>();
+            candidateFolders = new List<string>();
 
-            MinoTixFSLabsIAE.Add( "FSLabs A321 CFM" );
-            MinoTixFSLabsIAE.Add( "FSLabs A321 IAE" );
-            MinoTixFSLabsIAE.Add( "FSLabs A321-SL CFM" );
-            MinoTixFSLabsIAE.Add( "FSLabs A321-SL IAE" );
+            candidateFolders.Add( "FSLabs A321 CFM" );
+            candidateFolders.Add( "FSLabs A321 IAE" );
+            candidateFolders.Add( "FSLabs A321-SL CFM" );
+            candidateFolders.Add( "FSLabs A321-SL IAE" );
 
             cnt = 0;
-            foreach ( string tmp in MinoTixFSLabsIAE )
+            foreach ( string folder in candidateFolders )
             {
-                string path = Variables.FSXpath + "\\SimObjects\\Airplanes\\" + tmp + "\\panel\\panel.cfg";
-                if ( Variables.isP3D ) path = Variables.P3Daddons + "\\SimObjects\\Airplanes\\" + tmp + "\\panel\\panel.cfg";
+                string path = Variables.FSXpath + "\\SimObjects\\Airplanes\\" + folder + "\\panel\\panel.cfg";
+                if ( Variables.isP3D ) path = Variables.P3Daddons + "\\SimObjects\\Airplanes\\" + folder + "\\panel\\panel.cfg";
                 deb += path + "\n";
                 if ( File.Exists( path ) )
                 {
-                    MinoTixFSLabs.Add( tmp );
+                    MinoTixFSLabs.Add( folder );
                     cnt++;
                 }
             }
@@ -504,34 +504,34 @@ namespace DalraNo
             MinoTix.VerifyGaugePresent();
 
             List<string> MinoTixFSLabs = new List<string>();
-            List<string> _MinoTixFSLabs = new List<string>();
-            string ProcName = ( (Button)sender ).Name;
-            switch ( ProcName )
+            List<string> candidateFolders = new List<string>();
+            string buttonName = ( (Button)sender ).Name;
+            switch ( buttonName )
             {
                 case "btnToggleMinoTixA319X":
 
-                    _MinoTixFSLabs.Add( "FSLabs A319 CFM" );
-                    _MinoTixFSLabs.Add( "FSLabs A319 IAE" );
+                    candidateFolders.Add( "FSLabs A319 CFM" );
+                    candidateFolders.Add( "FSLabs A319 IAE" );
                     break;
                 case "btnToggleMinoTixA320X":
-                    _MinoTixFSLabs.Add( "FSLabs A320 CFM" );
-                    _MinoTixFSLabs.Add( "FSLabs A320 IAE" );
-                    _MinoTixFSLabs.Add( "FSLabs A320-SL CFM" );
-                    _MinoTixFSLabs.Add( "FSLabs A320-SL IAE" );
+                    candidateFolders.Add( "FSLabs A320 CFM" );
+                    candidateFolders.Add( "FSLabs A320 IAE" );
+                    candidateFolders.Add( "FSLabs A320-SL CFM" );
+                    candidateFolders.Add( "FSLabs A320-SL IAE" );
                     break;
                 case "btnToggleMinoTixA321X":
-                    _MinoTixFSLabs.Add( "FSLabs A321 CFM" );
-                    _MinoTixFSLabs.Add( "FSLabs A321 IAE" );
-                    _MinoTixFSLabs.Add( "FSLabs A321-SL CFM" );
-                    _MinoTixFSLabs.Add( "FSLabs A321-SL IAE" );
+                    candidateFolders.Add( "FSLabs A321 CFM" );
+                    candidateFolders.Add( "FSLabs A321 IAE" );
+                    candidateFolders.Add( "FSLabs A321-SL CFM" );
+                    candidateFolders.Add( "FSLabs A321-SL IAE" );
                     break;
             }
 
-            foreach ( string tmp in _MinoTixFSLabs )
+            foreach ( string folder in candidateFolders )
             {
-                string path = Variables.FSXpath + "\\SimObjects\\Airplanes\\" + tmp + "\\panel\\panel.cfg";
-                if ( Variables.isP3D ) path = Variables.P3Daddons + "\\SimObjects\\Airplanes\\" + tmp + "\\panel\\panel.cfg";
-                if ( File.Exists( path ) ) MinoTixFSLabs.Add( tmp );
+                string path = Variables.FSXpath + "\\SimObjects\\Airplanes\\" + folder + "\\panel\\panel.cfg";
+                if ( Variables.isP3D ) path = Variables.P3Daddons + "\\SimObjects\\Airplanes\\" + folder + "\\panel\\panel.cfg";
+                if ( File.Exists( path ) ) MinoTixFSLabs.Add( folder );
             }
             MinoTix.Init( MinoTixFSLabs);
 
